@@ -67,7 +67,7 @@ namespace ItemSpawner
                 // index 0 and fail on an empty array.
                 if (RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool.Length != 0)
                 {
-                    int randomNumTemplate = 0;
+                    int randomIndex = 0;
 
                     var alivePlayers = Character.AllCharacters.Where(plr => plr != null && plr.gameObject.activeSelf).ToList();
 
@@ -78,8 +78,8 @@ namespace ItemSpawner
                         // index.
                         if (i == 0 || !RandomItemGenerating.Plugin.sameItemForAll)
                         {
-                            randomNumTemplate = random.Next(0, RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool.Length);
-                            item = RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool[randomNumTemplate];
+                            randomIndex = random.Next(0, RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool.Length);
+                            item = RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool[randomIndex];
                         }
                         Spawn(item, alivePlayers[i]);
                     }
