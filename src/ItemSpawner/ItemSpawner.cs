@@ -62,7 +62,7 @@ namespace ItemSpawner
         {
             try
             {
-                Item item = new();
+                Item item = null!;
                 // An empty pool skips the tick completely; Random.Next would otherwise produce
                 // index 0 and fail on an empty array.
                 if (RandomItemGeneratingGUI.RandomItemGeneratingGUI.spawningRandomItemPool.Length != 0)
@@ -102,14 +102,12 @@ namespace ItemSpawner
                 LootData component = item.GetComponent<LootData>();
                 try
                 {
-                    ItemSlot itemSlot;
-
                     //Add backpack check
                     if (item.gameObject.GetComponent<Backpack>() != null && player.player.backpackSlot.IsEmpty())
                     {
                         player.player.AddItem(item.itemID,
-                            (ItemInstanceData)null,
-                            out itemSlot);
+                            null,
+                            out _);
                     }
                     else
                     {
@@ -121,8 +119,8 @@ namespace ItemSpawner
                                 // AddItem picks the slot itself; the loop only confirms that at
                                 // least one regular slot is empty, then stops after one add.
                                 player.player.AddItem(item.itemID,
-                                    (ItemInstanceData)null,
-                                    out ItemSlot output);
+                                    null,
+                                    out _);
                                 itemSpawned = true;
                                 player.refs.afflictions.UpdateWeight();
                                 break;
