@@ -79,10 +79,10 @@ public class Plugin : BaseUnityPlugin
     }
 
     /// <summary>
-    /// Hides the inherited instance Logger with a static handle so other classes can log without a
+    /// A static handle on the inherited instance Logger, so other classes can log without a
     /// Plugin reference.
     /// </summary>
-    internal static new ManualLogSource Log { get; private set; } = null!;
+    internal static ManualLogSource Log { get; private set; } = null!;
 
     public static Plugin Instance { get; private set; }=null!;
 
